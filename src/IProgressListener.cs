@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Receives integer progress updates.
+/// </summary>
+public interface IProgressListener
+{
+    void SetValue(int value);
+}
