@@ -505,7 +505,7 @@ public class AlternateContrastTask : GaborTask
     {
         // In the dynamic tutorial, only the target gets a timeout that ends the trial, and
         // reaching it forfeits credit. Distractors just keep fading.
-        if (stimulus.ObjectType == DistractorType.None)
+        if (stimulus.ObjectType == ObjectType.Target)
         {
             tutorialCreditAvailable = false;
             stimulus.LerpHandler.Activate(8.0f, null, null, StartTutorialNextTrial);
@@ -533,7 +533,7 @@ public class AlternateContrastTask : GaborTask
 
         // Only the target gets the hidden wait that ends the trial. Distractors simply vanish
         // after flashing.
-        if (stimulus.ObjectType == DistractorType.None)
+        if (stimulus.ObjectType == ObjectType.Target)
         {
             endAction = StartTutorialStaticHidden;
         }
@@ -554,7 +554,7 @@ public class AlternateContrastTask : GaborTask
             return;
         }
 
-        if (stimulus.ObjectType == DistractorType.None)
+        if (stimulus.ObjectType == ObjectType.Target)
         {
             feedbackPlayer.PlayStream(
                 new FeedbackChords(true, GeneralMath.PingPong(hitCount, 21), NoteProgression.Scale, 0, 3).stream);
@@ -661,7 +661,7 @@ public class AlternateContrastTask : GaborTask
 
     private void StartDynamicAppear(VisualStimulus stimulus)
     {
-        if (stimulus.ObjectType == DistractorType.None)
+        if (stimulus.ObjectType == ObjectType.Target)
         {
             stimulus.ClickHandler.Activate(DynamicTargetAppearClick);
         }
@@ -680,7 +680,7 @@ public class AlternateContrastTask : GaborTask
     {
         System.Action<VisualStimulus> action = null;
 
-        if (stimulus.ObjectType == DistractorType.None)
+        if (stimulus.ObjectType == ObjectType.Target)
         {
             stimulus.ClickHandler.Activate(DynamicTargetFadeClick);
             action = StartDynamicFlat;
@@ -815,7 +815,7 @@ public class AlternateContrastTask : GaborTask
 
     private void StartStaticAppear(VisualStimulus stimulus)
     {
-        if (stimulus.ObjectType == DistractorType.None)
+        if (stimulus.ObjectType == ObjectType.Target)
         {
             stimulus.ClickHandler.Activate(StaticTargetClick);
         }
@@ -843,7 +843,7 @@ public class AlternateContrastTask : GaborTask
     {
         System.Action<VisualStimulus> endAction = null;
 
-        if (stimulus.ObjectType == DistractorType.None)
+        if (stimulus.ObjectType == ObjectType.Target)
         {
             endAction = StartStaticHidden;
         }

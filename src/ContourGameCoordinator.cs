@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-using RALNOFEN.Users;
-using RALNOFEN.Mathematics;
-using Study = RALNOFEN.Study;
+using BGC.Users;
+using BGC.Mathematics;
+using BGC.Study;
 
 public static class ContourGameCoordinator
 {
@@ -30,8 +30,8 @@ public static class ContourGameCoordinator
     /// Run and success totals are keyed by session number, so each session starts its own average.
     /// The medal counts, score and level are kept across sessions.
     /// </summary>
-    private static string RunCountKey       => $"Contour.{Study.ProtocolManager.SessionNumber}.Runs";
-    private static string SuccessCountKey   => $"Contour.{Study.ProtocolManager.SessionNumber}.SuccessRates";
+    private static string RunCountKey       => $"Contour.{ProtocolManager.SessionNumber}.Runs";
+    private static string SuccessCountKey   => $"Contour.{ProtocolManager.SessionNumber}.SuccessRates";
 
     private static int        StageIndex {  get => PlayerData.GetInt(STAGE_INDEX_KEY, 0);     set => PlayerData.SetInt(STAGE_INDEX_KEY, value); }
     private static int       ParamIndex {  get => PlayerData.GetInt(PARAM_INDEX_KEY, 0);     set => PlayerData.SetInt(PARAM_INDEX_KEY, value); }

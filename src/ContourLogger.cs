@@ -1,5 +1,5 @@
 using UnityEngine;
-using RALNOFEN.Utility;
+using BGC.Utility;
 using LightJson;
 using System;
 using static ContourGameCoordinator;

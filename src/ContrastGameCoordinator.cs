@@ -4,10 +4,10 @@ using System.Linq;
 
 using UnityEngine;
 
-using RALNOFEN.Mathematics;
-using RALNOFEN.Users;
-using RALNOFEN.Study;
-using RALNOFEN.Audio;
+using BGC.Mathematics;
+using BGC.Users;
+using BGC.Study;
+using BGC.Audio;
 
 public static class ContrastGameCoordinator
 {

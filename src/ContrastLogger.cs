@@ -1,6 +1,6 @@
 using UnityEngine;
 using LightJson;
-using RALNOFEN.Utility;
+using BGC.Utility;
 using System;
 using static ContrastGameCoordinator;
 

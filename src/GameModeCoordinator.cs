@@ -1,6 +1,6 @@
-using RALNOFEN.Utility;
-using RALNOFEN.Users;
-using RALNOFEN.Settings;
+using BGC.Utility;
+using BGC.Users;
+using BGC.Settings;
 using UnityEngine;
 
 /// <summary>
@@ -290,7 +290,7 @@ public class GameModeCoordinator : Singleton<GameModeCoordinator>
             return;
         }
         // No more games in this mode, so control returns to the study protocol.
-        RALNOFEN.Study.ProtocolManager.ExecuteNextElement(playCountdownTransition: false);
+        BGC.Study.ProtocolManager.ExecuteNextElement(playCountdownTransition: false);
     }
 
     private bool _ContinueGameMode()
@@ -323,36 +323,36 @@ public class GameModeCoordinator : Singleton<GameModeCoordinator>
                 MenuManager.WindowState newControlMode = ContrastGameCoordinator.GetNextGameMode(GameTimer >= timeLimit);
                 if (newControlMode == MenuManager.WindowState.MAX)
                 {
-                    RALNOFEN.Study.ProtocolManager.ExecuteNextElement(playCountdownTransition: false);
+                    BGC.Study.ProtocolManager.ExecuteNextElement(playCountdownTransition: false);
                     break;
                 }
 
                 // The timer starts only once a game window is shown, keeping each Start paired
                 // with an End.
                 NotifyEvent(GameModeEvent.Start);
-                menuManager.SetWindowState(newControlMode, RALNOFEN.UI.Panels.ShowPanelMode.Fade);
+                menuManager.SetWindowState(newControlMode, BGC.UI.Panels.ShowPanelMode.Fade);
                 break;
 
             case GameMode.ContourTraining:
                 MenuManager.WindowState controlMode = ContourGameCoordinator.GetNextGameMode(GameTimer >= timeLimit);
                 if (controlMode == MenuManager.WindowState.MAX)
                 {
-                    RALNOFEN.Study.ProtocolManager.ExecuteNextElement(playCountdownTransition: false);
+                    BGC.Study.ProtocolManager.ExecuteNextElement(playCountdownTransition: false);
                     break;
                 }
 
                 NotifyEvent(GameModeEvent.Start);
-                menuManager.SetWindowState(controlMode, RALNOFEN.UI.Panels.ShowPanelMode.Fade);
+                menuManager.SetWindowState(controlMode, BGC.UI.Panels.ShowPanelMode.Fade);
                 break;
 
             // No mode has been prepared yet.
             case GameMode.MAX:
-                RALNOFEN.Study.ProtocolManager.ExecuteNextElement(playCountdownTransition: false);
+                BGC.Study.ProtocolManager.ExecuteNextElement(playCountdownTransition: false);
                 break;
 
             default:
                 Debug.LogError(string.Format("Unsupported GameMode: {0}", gameMode));
-                RALNOFEN.Study.ProtocolManager.ExecuteNextElement(playCountdownTransition: false);
+                BGC.Study.ProtocolManager.ExecuteNextElement(playCountdownTransition: false);
                 break;
         }
     }
@@ -384,17 +384,17 @@ public class GameModeCoordinator : Singleton<GameModeCoordinator>
                 break;
 
             case GameState.Complete_Improper:
-                menuManager.SetWindowState(MenuManager.WindowState.Title, RALNOFEN.UI.Panels.ShowPanelMode.Fade);
+                menuManager.SetWindowState(MenuManager.WindowState.Title, BGC.UI.Panels.ShowPanelMode.Fade);
                 break;
 
             case GameState.Message:
-                menuManager.SetWindowState(MenuManager.WindowState.Message, RALNOFEN.UI.Panels.ShowPanelMode.Fade);
+                menuManager.SetWindowState(MenuManager.WindowState.Message, BGC.UI.Panels.ShowPanelMode.Fade);
                 break;
 
             case GameState.End:
                 // Scores must be filled in before the score screen window is shown.
                 _PrepScoreScreen();
-                menuManager.SetWindowState(MenuManager.WindowState.EndSessionScoreScreen, RALNOFEN.UI.Panels.ShowPanelMode.Fade);
+                menuManager.SetWindowState(MenuManager.WindowState.EndSessionScoreScreen, BGC.UI.Panels.ShowPanelMode.Fade);
                 break;
 
             default:

@@ -10,5 +10,9 @@ public enum ObjectType
     /// </summary>
     Target,
     Distractor,
-    None
+    None,
+    Polygon,
+    Gauss,
+    Noise,
+    ScratchyNoise
 }
