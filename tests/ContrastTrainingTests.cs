@@ -27,11 +27,9 @@ public class ContrastTrainingTests
         World.Run("[{'Type':'Contrast','Timer':1000,'Initial':[{'Task':'Tutorial'},{'Task':'SFTest'},{'Task':'OrientationMatch'}," +
             "{'Task':'DynamicThresholdTest'},{'Task':'Static','CyclesPerDegreeList':[1,2,3]}]}" + Message + "]");
 
-        var shown = Play(scene, 7);
-        Assert.Equal(6, ContrastGameCoordinator.TargetCount);
-        Assert.True(ContrastGameCoordinator.ShowScoreScreen);
-        shown.AddRange(Play(scene, 2).GetRange(1, 1));
+        var shown = Play(scene, 8);
 
+        Assert.Equal((6, true), (ContrastGameCoordinator.TargetCount, ContrastGameCoordinator.ShowScoreScreen));
         Assert.Equal(new List<(State, float)>
         {
             (State.ContrastTutorial, 2f), (State.SFLimitTask, 4f), (State.AltContrastTask, 4f), (State.DynamicThresholdTask, 0.5f),

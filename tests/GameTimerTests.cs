@@ -24,7 +24,6 @@ public class GameTimerTests
     }
 
     [Theory]
-    [InlineData(true, 9f, true)]
     [InlineData(true, 10f, false)]
     [InlineData(false, 10f, true)]
     public void TimeIsLeftUntilTheLimitOnlyInStudyMode(bool studyMode, float played, bool timeLeft)

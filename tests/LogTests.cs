@@ -75,9 +75,10 @@ public class LogTests
 
         LogManager.ClearElementLogs();
         ContrastLogger.LogClick(6, ObjectType.Target, 1f, 2f, 0.5f, false);
+        ContourLogger.LogClick(8, ObjectType.Target, 1f, 2f, true);
         LogManager.LogTrigger("Contrast", "Again");
 
-        Assert.Equal(2, World.Files("ContrastClick").Length);
+        Assert.Equal((2, 2), (World.Files("ContrastClick").Length, World.Files("ContourClick").Length));
         Assert.Single(World.Files("TriggerLog"));
         LogAssert.Line("1|0|0|Contrast|Again|*", World.Lines("TriggerLog").Last());
     }

@@ -25,19 +25,26 @@ public class SessionTests
         Assert.Equal(0, ProtocolManager.ElementNumber);
         Assert.False(ProtocolManager.SessionInProgress);
 
+        ContrastGameCoordinator.ReportScores(new[] { 0, 0, 1, 4 });
+        ContourGameCoordinator.ReportScores(new[] { 0, 5, 5, 5 });
+        World.Run("[{'Type':'End','Instructions':'Bye'}]");
+        Assert.Equal("Contrast: Gold  Level 4  Score 3\nContour: Bronze  Level 2  Score 1\n", scene.SessionScores.text);
+
         World.Run("[{'Type':'End','Instructions':'Bye','ShowScore':false}]");
         Assert.Equal(State.Message, scene.Menu.CurrentState);
     }
 
     [Fact]
-    public void ResumingRaisesTheRunNumberAndInterruptingShowsTitle()
+    public void ResumingRaisesTheRunNumberANewElementResetsItAndInterruptingShowsTitle()
     {
         Scene scene = World.Start();
-        World.Run("[" + Message + "]");
+        World.Run("[" + Message + "," + Message + "]");
 
         ProtocolManager.ResumeSession();
         ProtocolManager.ResumeSession();
         Assert.Equal(2, GameModeCoordinator.RunNumber);
+        ProtocolManager.ExecuteNextElement();
+        Assert.Equal(0, GameModeCoordinator.RunNumber);
 
         ProtocolManager.InterruptSession();
         Assert.Equal(State.Title, scene.Menu.CurrentState);

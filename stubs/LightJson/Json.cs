@@ -132,8 +132,6 @@ namespace LightJson
     {
         private readonly OrderedDictionary<string, JsonValue> properties = new OrderedDictionary<string, JsonValue>();
 
-        public int Count => properties.Count;
-
         public JsonValue this[string key]
         {
             get { return properties.TryGetValue(key, out JsonValue value) ? value : JsonValue.Null; }
@@ -171,8 +169,6 @@ namespace LightJson
         }
 
         public int Count => items.Count;
-
-        public JsonValue this[int index] => items[index];
 
         public JsonArray Add(JsonValue value)
         {

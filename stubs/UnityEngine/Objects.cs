@@ -155,13 +155,6 @@ namespace UnityEngine
             set { localPosition = parentTransform == null ? value : value - parentTransform.position; }
         }
 
-        public int childCount => children.Count;
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
             Vector3 world = position;
@@ -201,9 +194,7 @@ namespace UnityEngine
         internal bool done;
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 
