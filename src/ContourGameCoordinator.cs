@@ -273,7 +273,7 @@ public static class ContourGameCoordinator
             {
                 return ContourMode.ContourPostTest;
             }
-            else if (showFinalScoreScreen)
+            else if ((StageIndex == finalSets.Length) && showFinalScoreScreen)
             {
                 return ContourMode.EndScoreScreen;
             }
@@ -306,7 +306,7 @@ public static class ContourGameCoordinator
         }
         currStageIndex -= initialSets.Length;
 
-        ContourMode mode = (0 == repeatSets.Length) ? ContourMode.ContourTask : ContourMode.ContourTask;
+        ContourMode mode = (0 == repeatSets.Length) ? ContourMode.MAX : ContourMode.ContourTask;
         return mode;
     }
 

@@ -973,7 +973,7 @@ public static class ContrastGameCoordinator
             {
                 return ContrastMode.Final;
             }
-            else if (showFinalScoreScreen)
+            else if ((StageIndex == finalSets.Length) && showFinalScoreScreen)
             {
                 return ContrastMode.EndScoreScreen;
             }

@@ -49,12 +49,17 @@ public class ContourTrainingTests
         }, SummaryLaunches());
         Assert.Equal("You have completed a session of the Contour task", scene.EndTitle.text);
         Assert.Equal(("Gold", "Gold: 80  Silver: 80  Bronze: 0  Miss: 0"), (scene.EndMedal.text, scene.EndScores.text));
+
+        GameModeCoordinator.AdvanceLevel();
+        Assert.False(BGC.Study.ProtocolManager.SessionInProgress);
     }
 
     [Fact]
     public void TheTestEntryLaunchesOneSetWithOneParameter()
     {
         World.Start();
+        World.Run("[]");
+        GameModeCoordinator.TEST_ForceGameMode(GameMode.ContourTraining);
 
         ContourGameCoordinator.TEST_ContourTraining(ContourClass.Letter_B, ContourAdaptiveParameter.SpatialJitter, 45f, true);
 
@@ -62,5 +67,8 @@ public class ContourTrainingTests
             (TaskContourClass, TaskContourParameter, TaskContourDistractor, TaskDuration));
         Assert.Equal(Launch(ContourMode.ContourTask, ContourClass.Letter_B, ContourRegeneration.None, ContourAdaptiveParameter.SpatialJitter),
             SummaryLaunches().Single());
+
+        ContourGameCoordinator.ReportScores(new[] { 0, 0, 1, 1 });
+        GameModeCoordinator.AdvanceLevel();
     }
 }

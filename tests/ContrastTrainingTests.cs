@@ -44,7 +44,7 @@ public class ContrastTrainingTests
     {
         Scene scene = World.Start();
         World.Run("[{'Type':'Contrast','Timer':60,'Repeated':[{'Task':'Static','CyclesPerDegreeList':[1]}]," +
-            "'Final':[{'Task':'Dynamic','CyclesPerDegreeList':[2]}]}]");
+            "'Final':[{'Task':'Dynamic','CyclesPerDegreeList':[2]}]}" + Message + "]");
 
         UnityEngine.EngineLoop.Step(61f);
         ContrastGameCoordinator.ReportScores(new[] { 0, 1, 1, 3 });
@@ -63,6 +63,9 @@ public class ContrastTrainingTests
         Assert.Equal("You have completed a session of the Contrast task", scene.EndTitle.text);
         Assert.Equal("Gold: 4  Silver: 2  Bronze: 2  Miss: 2", scene.EndScores.text);
         Assert.Equal("Bronze", scene.EndMedal.text);
+
+        GameModeCoordinator.AdvanceLevel();
+        Assert.Equal(State.Message, scene.Menu.CurrentState);
     }
 
     [Fact]
