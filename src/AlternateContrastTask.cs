@@ -828,7 +828,7 @@ public class AlternateContrastTask : GaborTask
             STATIC_APPEAR_TIME, new LerpStimulusContrast(currentContrast), null, StartStaticFlat);
 
         ContrastLogger.LogContrastLerp(stimulus.Id, stimulus.ObjectType, 0f, currentContrast,
-                                       2f);
+                                       STATIC_APPEAR_TIME);
     }
 
     private void StartStaticFlat(VisualStimulus stimulus)

@@ -34,6 +34,13 @@ public class AltContrastTaskTests
         }
         Assert.Equal(new[] { "3", "4", "5" }, trials.Select(t => t[1]).Distinct());
 
+        var changes = World.Lines("ContrastChange");
+        var appears = changes.Select((l, i) => (ramp: l, next: changes.Skip(i + 1).FirstOrDefault(n => n[1] == l[1])))
+            .Where(p => p.ramp[0] == "3" && p.ramp[3] == "0" && p.next?[0] == "0").ToList();
+        Assert.NotEmpty(appears);
+        Assert.All(appears, p => Assert.InRange(double.Parse(p.next[^1], CultureInfo.InvariantCulture)
+            - double.Parse(p.ramp[^1], CultureInfo.InvariantCulture) - Number(p.ramp[5]), -0.001, World.Frame));
+
         var summary = World.Lines("Summary");
         Assert.Equal(new[] { "contrast_OrientationMatch_start", "contrast_OrientationMatch_end" }, summary.Select(l => l[0]));
         Assert.InRange(Number(summary[1][5]), 0.09f, 0.12f);

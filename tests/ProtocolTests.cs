@@ -10,7 +10,7 @@ public class ProtocolTests
         "{'Type':'Contrast','Timer':600,'ScoreScreen':false," +
             "'Initial':[{'Task':'OrientationMatch'},{'Task':'Static','Distractor':'BroadGabor','CyclesPerDegreeList':[1,2],'TaskDuration':20}]," +
             "'Repeated':[{'Task':'Dynamic'}{0}],'Final':[{'Task':'DynamicThresholdTest'}]}," +
-        "{'Type':'Contour','Timer':300,'Tutorial':true,'PreTest':[{'Contour':'Circle_General'}]," +
+        "{'Type':'Contour','Timer':300,'Tutorial':true,'Regeneration':'Orientation','PreTest':[{'Contour':'Circle_General'}]," +
             "'Initial':[{'Contour':'Blob_1','Regeneration':'Contour','Distractors':true,'Parameters':['SpatialJitter'{1}]}]," +
             "'Repeated':[{'Contour':'Line_H'}{2}],'PostTest':[{'Contour':'Letter_P'}],'Parameters':['OrientationJitter']}," +
         "{3}{'Type':'End','Instructions':'Bye','ShowScore':false}";

@@ -66,8 +66,7 @@ namespace Study
             // The score screen is on by default, so only a false value is stored in JSON.
             this.showScoreScreen = element.ContainsKey("ScoreScreen") ? element["ScoreScreen"].AsBoolean : true;
 
-            // defaultRegen is read here but is never set by the other constructor or written by
-            // _PopulateJSONObject, so it does not survive a save.
+            // defaultRegen is not set by the other constructor, which leaves it at None.
             if (element.ContainsKey("Regeneration"))
                 this.defaultRegen = Serialization.ParseContourRegeneration((string)element["Regeneration"]);
             if (element.ContainsKey("PreTest"))
@@ -91,6 +90,8 @@ namespace Study
                 jsonObject.Add("Tutorial", this.includeTutorial);
             if (!this.showScoreScreen)
                 jsonObject.Add("ScoreScreen", this.showScoreScreen);
+            if (this.defaultRegen != ContourRegeneration.None)
+                jsonObject.Add("Regeneration", Serialization.ToSerializationString(this.defaultRegen));
             if (this.pretestSets.Length > 0)
                 jsonObject.Add("PreTest", SerializeContourSets(this.pretestSets));
             if (this.initialSets.Length > 0)

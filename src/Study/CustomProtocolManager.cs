@@ -31,9 +31,7 @@ namespace Study
         /// </summary>
         private static void CustomSessionElementCleanup()
         {
-            // An aborted session resets the run counter before moving to the improper-completion
-            // state.
-            GameModeCoordinator.RunNumber = 0;
+            // An aborted session keeps the run counter, so that a resume counts on from it.
             GameModeCoordinator.HandleTransition(GameState.Complete_Improper);
         }
 
