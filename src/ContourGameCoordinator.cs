@@ -41,13 +41,13 @@ public static class ContourGameCoordinator
     private static int      BronzeCount {  get => PlayerData.GetInt(BRONZE_COUNT_KEY, 0);    set => PlayerData.SetInt(BRONZE_COUNT_KEY, value); }
     private static int        MissCount {  get => PlayerData.GetInt(MISS_COUNT_KEY, 0);      set => PlayerData.SetInt(MISS_COUNT_KEY, value); }
 
-    private static int      RoundCount {  get => PlayerData.GetInt(RunCountKey, 0);      set => PlayerData.SetInt(RunCountKey, value); }
-    private static  double   PassCount {  get => PlayerData.GetDouble(SuccessCountKey, 0);   set => PlayerData.SetDouble(SuccessCountKey, value); }
+    private static int        RunCount {  get => PlayerData.GetInt(RunCountKey, 0);      set => PlayerData.SetInt(RunCountKey, value); }
+    private static double SuccessRateSum {  get => PlayerData.GetDouble(SuccessCountKey, 0);   set => PlayerData.SetDouble(SuccessCountKey, value); }
 
     private static int          Score {  get => PlayerData.GetInt(SCORE_KEY, 0);    set => PlayerData.SetInt(SCORE_KEY, value); }
     private static float        Level {  get => PlayerData.GetFloat(LEVEL_KEY, 1);  set => PlayerData.SetFloat(LEVEL_KEY, value); }
 
-    private static bool       HasRuns => RoundCount > 0;
+    private static bool       HasRuns => RunCount > 0;
     /// <summary>
     /// The array order is miss, bronze, silver, gold, matching the index order that ReportScores
     /// reads.
@@ -196,10 +196,10 @@ public static class ContourGameCoordinator
             headers.Add("Contour");
             // This averages the per-run fractions. For example, runs worth 0.9 and 0.6 give (0.9 +
             // 0.6) / 2 = 0.75, which earns Silver.
-            double riskRatio = PassCount / RoundCount;
+            double successRatio = SuccessRateSum / RunCount;
             // A ratio of 0.80 or more earns Gold, 0.70 or more earns Silver, and anything lower
             // earns Bronze. The same thresholds are used for the end score screen.
-            Medal medal = riskRatio >= 0.80 ? Medal.Gold : ( riskRatio >= 0.70 ? Medal.Silver : Medal.Bronze );
+            Medal medal = successRatio >= 0.80 ? Medal.Gold : ( successRatio >= 0.70 ? Medal.Silver : Medal.Bronze );
             medals.Add(medal);
             levels.Add(Level);
             scores.Add(Score);
@@ -244,10 +244,10 @@ public static class ContourGameCoordinator
         BronzeCount += scores[1];
         SilverCount += scores[2];
         GoldCount += scores[3];
-        RoundCount += 1;
+        RunCount += 1;
         // Each run adds the share of silver and gold hits out of 22, clamped to 0..1, so 11 silver
-        // or gold hits add 0.5. PassCount is therefore a sum of per-run fractions, not a count.
-        PassCount += GeneralMath.Clamp01( (scores[2] + scores[3]) / 22.0 );
+        // or gold hits add 0.5. SuccessRateSum is therefore a sum of per-run fractions.
+        SuccessRateSum += GeneralMath.Clamp01( (scores[2] + scores[3]) / 22.0 );
     }
 
     public static void AdvanceSubLevel()
@@ -381,8 +381,8 @@ public static class ContourGameCoordinator
             case ContourMode.EndScoreScreen:
                 // The score screen medal uses the same averaged pass ratio and thresholds as
                 // CollectSessionScores.
-                double riskRatio = PassCount / RoundCount;
-                Medal medal = riskRatio >= 0.80 ? Medal.Gold : ( riskRatio >= 0.70 ? Medal.Silver : Medal.Bronze );
+                double successRatio = SuccessRateSum / RunCount;
+                Medal medal = successRatio >= 0.80 ? Medal.Gold : ( successRatio >= 0.70 ? Medal.Silver : Medal.Bronze );
                 GameModeCoordinator.PrepareModeScoreScreen(GameMode.ContourTraining, medal, Scores);
                 break;
             default:

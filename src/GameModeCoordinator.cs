@@ -361,15 +361,15 @@ public class GameModeCoordinator : Singleton<GameModeCoordinator>
     {
         var modeText = new System.Collections.Generic.List<string>();
         var modeMedal = new System.Collections.Generic.List<Medal>();
-        var modeTime = new System.Collections.Generic.List<float>();
-        var modeRun = new System.Collections.Generic.List<int>();
+        var modeLevel = new System.Collections.Generic.List<float>();
+        var modeScore = new System.Collections.Generic.List<int>();
 
         // Both coordinators append to the same four lists, keeping entries index-aligned per mode,
         // with contrast entries first.
-        ContrastGameCoordinator.CollectSessionScores(modeText, modeMedal, modeTime, modeRun);
-        ContourGameCoordinator.CollectSessionScores(modeText, modeMedal, modeTime, modeRun);
+        ContrastGameCoordinator.CollectSessionScores(modeText, modeMedal, modeLevel, modeScore);
+        ContourGameCoordinator.CollectSessionScores(modeText, modeMedal, modeLevel, modeScore);
 
-        endSessionScoreUI.PrepareScoreScreen(modeText.ToArray(), modeMedal.ToArray(), modeTime.ToArray(), modeRun.ToArray());
+        endSessionScoreUI.PrepareScoreScreen(modeText.ToArray(), modeMedal.ToArray(), modeLevel.ToArray(), modeScore.ToArray());
     }
 
     /// <summary>

@@ -82,7 +82,7 @@ public class SummaryLog : Logger
 	/// </summary>
 	public void LogSummary(
 		string gameTypeKey,
-		params IConvertible[] strings
+		params IConvertible[] values
 	)
 	{
 		List<IConvertible> lineContents = new List<IConvertible>
@@ -92,7 +92,7 @@ public class SummaryLog : Logger
 			GameModeCoordinator.RunNumber
 		};
 
-		lineContents.AddRange(strings);
+		lineContents.AddRange(values);
 		lineContents.Add(Epoch.Time);
 
 		PushLine(lineContents.ToArray());
