@@ -134,11 +134,10 @@ public class AlternateContrastTask : GaborTask
     private float responseContrast = -1f;
 
     /// <summary>
-    /// This equals 2^3 = 8. A dynamic trial appears at currentContrast / 8 and then fades toward
-    /// currentContrast, so a currentContrast of 0.5 appears at 0.0625. FADE_EXPONENT is not used in
-    /// this calculation.
+    /// This equals 2^FADE_EXPONENT = 8. A dynamic trial appears at currentContrast / 8 and then fades
+    /// toward currentContrast, so a currentContrast of 0.5 appears at 0.0625.
     /// </summary>
-    private static readonly float fadeFactor = (float)System.Math.Pow(2.0, 3.0);
+    private static readonly float fadeFactor = (float)System.Math.Pow(2.0, FADE_EXPONENT);
 
     private const float FADE_EXPONENT = 3f;
 
@@ -519,12 +518,12 @@ public class AlternateContrastTask : GaborTask
     private void StartTutorialStaticAppear(VisualStimulus stimulus)
     {
         stimulus.gameObject.AddComponent<VisualStimulusClickEvent>().Activate(TutorialClick);
-        stimulus.LerpHandler.Activate(.05f, new LerpStimulusContrast(0.5f, float.NaN), null, StartTutorialStaticFlat);
+        stimulus.LerpHandler.Activate(STATIC_APPEAR_TIME, new LerpStimulusContrast(0.5f, float.NaN), null, StartTutorialStaticFlat);
     }
 
     private void StartTutorialStaticFlat(VisualStimulus stimulus)
     {
-        stimulus.LerpHandler.Activate(.4f, null, null, StartTutorialStaticDisappear);
+        stimulus.LerpHandler.Activate(STATIC_FLAT_TIME, null, null, StartTutorialStaticDisappear);
     }
 
     private void StartTutorialStaticDisappear(VisualStimulus stimulus)
@@ -538,7 +537,7 @@ public class AlternateContrastTask : GaborTask
             endAction = StartTutorialStaticHidden;
         }
 
-        stimulus.LerpHandler.Activate(.05f, new LerpStimulusContrast(0.0f, float.NaN), null, endAction);
+        stimulus.LerpHandler.Activate(STATIC_DISAPPEAR_TIME, new LerpStimulusContrast(0.0f, float.NaN), null, endAction);
     }
 
     private const float STATIC_HIDDEN_TIME = 4.5f;

@@ -20,7 +20,7 @@ public class ContourClickLog : Logger
 	#region Constructors
 
 	public ContourClickLog() : base(
-		"VisionGame",
+		BGCServer.GameName,
 		ApplicationData.Version,
 		PlayerData.UserName,
 		BaseSettingsMenu.GetSettingString("Organization"),

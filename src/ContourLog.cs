@@ -20,7 +20,7 @@ public class ContourLog : Logger
 	#region Constructors
 
 	public ContourLog() : base(
-		"VisionGame",
+		BGCServer.GameName,
 		ApplicationData.Version,
 		PlayerData.UserName,
 		BaseSettingsMenu.GetSettingString("Organization"),

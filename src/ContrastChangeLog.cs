@@ -32,7 +32,7 @@ public class ContrastChangeLog : Logger
 	#region Constructors
 
 	public ContrastChangeLog() : base(
-		"VisionGame",
+		BGCServer.GameName,
 		ApplicationData.Version,
 		PlayerData.UserName,
 		BaseSettingsMenu.GetSettingString("Organization"),

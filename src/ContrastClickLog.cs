@@ -20,7 +20,7 @@ public class ContrastClickLog : Logger
 	#region Constructors
 
 	public ContrastClickLog() : base(
-		"VisionGame",
+		BGCServer.GameName,
 		ApplicationData.Version,
 		PlayerData.UserName,
 		BaseSettingsMenu.GetSettingString("Organization"),

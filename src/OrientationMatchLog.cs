@@ -33,7 +33,7 @@ public class OrientationMatchLog : Logger
 	/// </summary>
 	public OrientationMatchLog() :
 	base(
-		"VisionGame",
+		BGCServer.GameName,
 		ApplicationData.Version,
 		PlayerData.UserName,
 		BaseSettingsMenu.GetSettingString("Organization"),

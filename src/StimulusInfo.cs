@@ -23,7 +23,7 @@ public class StimulusInfo : Logger
 
 	public StimulusInfo() : base
 	(
-		"VisionGame",
+		BGCServer.GameName,
 		ApplicationData.Version,
 		PlayerData.UserName,
 		BaseSettingsMenu.GetSettingString("Organization"),

@@ -26,7 +26,7 @@ public class SpawnLog : Logger
 	#region Constructors
 
 	public SpawnLog() : base(
-		"VisionGame",
+		BGCServer.GameName,
 		ApplicationData.Version,
 		PlayerData.UserName,
 		BaseSettingsMenu.GetSettingString("Organization"),

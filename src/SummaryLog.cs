@@ -34,7 +34,7 @@ public class SummaryLog : Logger
 	/// line.
 	/// </summary>
 	public SummaryLog() : base(
-		"VisionGame",
+		BGCServer.GameName,
 		ApplicationData.Version,
 		PlayerData.UserName,
 		BaseSettingsMenu.GetSettingString("Organization"),

@@ -26,7 +26,7 @@ namespace PhotoTriggering
         /// fixed for the lifetime of this log.
         /// </summary>
         public TriggerLog()
-            : base("VisionGame",
+            : base(BGCServer.GameName,
                    ApplicationData.Version,
                    PlayerData.UserName,
                    BaseSettingsMenu.GetSettingString("Organization"),
