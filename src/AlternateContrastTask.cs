@@ -99,15 +99,15 @@ public class AlternateContrastTask : GaborTask
     /// geometric mean of the contrasts, and the spread of steps decides whether StaticScan may end
     /// after one block.
     /// </summary>
-    private BGC.DataStructures.Generic.RingBuffer<float> staticLastHitStep = new BGC.DataStructures.Generic.RingBuffer<float>(3);
+    private RingBuffer<float> staticLastHitStep = new RingBuffer<float>(3);
 
-    private BGC.DataStructures.Generic.RingBuffer<float> staticLastHitContrast = new BGC.DataStructures.Generic.RingBuffer<float>(3);
+    private RingBuffer<float> staticLastHitContrast = new RingBuffer<float>(3);
 
-    private BGC.DataStructures.Generic.RingBuffer<bool> responses;
+    private RingBuffer<bool> responses;
 
-    private BGC.DataStructures.Generic.RingBuffer<bool> fastResponses;
+    private RingBuffer<bool> fastResponses;
 
-    private BGC.DataStructures.Generic.RingBuffer<float> reactionContrast = new BGC.DataStructures.Generic.RingBuffer<float>(2);
+    private RingBuffer<float> reactionContrast = new RingBuffer<float>(2);
 
     private int hitCount;
 
@@ -1016,8 +1016,8 @@ public class AlternateContrastTask : GaborTask
         {
             case Phase.DynamicLimit:
                 currentContrast = 0.500f;
-                responses = new BGC.DataStructures.Generic.RingBuffer<bool>(3);
-                fastResponses = new BGC.DataStructures.Generic.RingBuffer<bool>(2);
+                responses = new RingBuffer<bool>(3);
+                fastResponses = new RingBuffer<bool>(2);
                 fixationCross.SetActive(false);
                 break;
             case Phase.StaticDrop:
@@ -1030,8 +1030,8 @@ public class AlternateContrastTask : GaborTask
                 // equal 0.5 and the drop trials all show the same contrast.
                 startingStaticDropContrast = System.Math.Min(0.500f, (float)(startingStaticContrast * System.Math.Pow(StaticStepUpFactor, 15)));
                 currentContrast = startingStaticDropContrast;
-                responses = new BGC.DataStructures.Generic.RingBuffer<bool>(3);
-                fastResponses = new BGC.DataStructures.Generic.RingBuffer<bool>(2 * 3);
+                responses = new RingBuffer<bool>(3);
+                fastResponses = new RingBuffer<bool>(2 * 3);
                 fixationCross.SetActive(true);
                 startingStep = 0;
                 staticLastHitContrast.Clear();
@@ -1140,7 +1140,7 @@ public class AlternateContrastTask : GaborTask
                     // startingStaticContrast over three trials: trial 1 is one third of the way in
                     // log space, trial 2 two thirds. With a start of 0.5 and a target of 0.125,
                     // trial 1 gives about 0.315 and trial 2 about 0.198.
-                    currentContrast = startingStaticDropContrast * (float)System.Math.Pow(startingStaticContrast / startingStaticDropContrast, (double)trial / 3.0);
+                    currentContrast = startingStaticDropContrast * (float)System.Math.Pow(startingStaticContrast / startingStaticDropContrast, trial / 3.0);
                     break;
                 case Phase.StaticScan:
                     currentContrast *= StaticStepDownFactor;

@@ -146,8 +146,7 @@ public static class ContourGameCoordinator
             finalSetsDuration += (TaskDuration * parameterCount);
         }
 
-        float remainingDuration = session.timer - finalSetsDuration;
-        return remainingDuration;
+        return session.timer - finalSetsDuration;
     }
 
     public static void TEST_ContourTraining(
@@ -306,8 +305,7 @@ public static class ContourGameCoordinator
         }
         currStageIndex -= initialSets.Length;
 
-        ContourMode mode = (0 == repeatSets.Length) ? ContourMode.MAX : ContourMode.ContourTask;
-        return mode;
+        return (0 == repeatSets.Length) ? ContourMode.MAX : ContourMode.ContourTask;
     }
 
     private static MenuManager.WindowState _LaunchGameMode(ContourMode mode)

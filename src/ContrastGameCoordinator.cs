@@ -697,7 +697,7 @@ public static class ContrastGameCoordinator
         
         initialSets = new Study.ContrastSet[]
         {
-            new Study.ContrastSet(taskMode, distractorType, (float[])null, 30.0f)
+            new Study.ContrastSet(taskMode, distractorType, null, 30.0f)
         };
         
         switch (taskMode)
@@ -770,7 +770,7 @@ public static class ContrastGameCoordinator
     {
         // Overall medal from the session success rate: 8 of 10 gives gold, 7 of 10 gives silver,
         // and anything lower gives bronze.
-        float percentage = (float)SuccessCount / (float)RunCount;
+        float percentage = (float)SuccessCount / RunCount;
         Medal overallMedal = Medal.Gold;
         
         if (percentage >= 0.80f)
@@ -863,7 +863,7 @@ public static class ContrastGameCoordinator
         {
             headers.Add("Contrast");
 
-            float percentage = (float)SuccessCount / (float)RunCount;
+            float percentage = (float)SuccessCount / RunCount;
             Medal medal = Medal.Gold;
             
             if (percentage >= 0.80f)
